@@ -61,7 +61,7 @@ public static class ImageIo
     }
 
     /// <summary>
-    /// <see cref="OutputFormat.Auto"/> keeps a JPEG scan a JPEG, since that is what
+    /// <see cref="OutputFormat.MatchSource"/> keeps a JPEG scan a JPEG, since that is what
     /// the scanner wrote; every other source becomes a PNG.
     /// </summary>
     public static string ExtensionFor(string sourcePath, OutputFormat format) =>
@@ -77,9 +77,9 @@ public static class ImageIo
         BitmapEncoder encoder;
         BitmapSource toEncode;
 
-        // Auto chooses by the destination's suffix, which ExtensionFor has already set from the
+        // MatchSource chooses by the destination's suffix, which ExtensionFor has already set from the
         // source.
-        if (format == OutputFormat.Jpeg || (format == OutputFormat.Auto && IsJpeg(path)))
+        if (format == OutputFormat.Jpeg || (format == OutputFormat.MatchSource && IsJpeg(path)))
         {
             encoder = new JpegBitmapEncoder { QualityLevel = jpegQuality };
             // JPEG has no alpha channel, so anything other than Bgr24 is converted first.
