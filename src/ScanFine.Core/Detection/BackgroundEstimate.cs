@@ -19,7 +19,13 @@ public sealed class BackgroundEstimate
         Color = Media.Color.FromRgb(red, green, blue);
         // Four times the spread, held between 24 and 96: a spread of 3 gives 24, 10 gives 40, 30
         // gives 96.
-        ForegroundThreshold = Math.Min(96, Math.Max(24, (int)Math.Round(spread * 4.0)));
+        ForegroundThreshold = Math.Min(
+            DetectionParameters.MaxForegroundThreshold,
+            Math.Max(
+                DetectionParameters.BaseForegroundThreshold,
+                (int)Math.Round(spread * DetectionParameters.BackgroundSpreadFactor)
+            )
+        );
     }
 
     public byte Blue { get; }
@@ -46,13 +52,13 @@ public sealed class BackgroundEstimate
     /// guard keeps a cover whose corner happens to touch the object from being eaten
     /// away as though it were background.
     /// </summary>
-    public bool LooksLikePlaten => CornerSpread < 6.0;
+    public bool LooksLikePlaten => CornerSpread < DetectionParameters.MaxPlatenCornerSpread;
 
     public static BackgroundEstimate FromCorners(PixelBuffer image)
     {
         // Corner squares are up to 24 pixels on a side but never larger than half the short edge,
         // so on an image at least two pixels wide and high they do not overlap.
-        int size = Math.Min(24, Math.Min(image.Width, image.Height) / 2);
+        int size = Math.Min(DetectionParameters.CornerSampleSize, Math.Min(image.Width, image.Height) / 2);
         // At least one pixel, so a one-pixel-wide image still gets a sample.
         size = Math.Max(1, size);
 

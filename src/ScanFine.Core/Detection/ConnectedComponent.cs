@@ -47,7 +47,7 @@ public static class ConnectedComponent
 			int offset = run.Row * mask.Width;
 			for (int x = run.Start; x < run.End; x++)
 			{
-				keep.Data[offset + x] = 1;
+				keep.Data[offset + x] = BinaryMask.Foreground;
 			}
 		}
 		return keep;
@@ -66,7 +66,7 @@ public static class ConnectedComponent
 			List<Point>? row = null;
 			for (int x = 0; x < mask.Width; x++)
 			{
-				if (mask[x, y] == 1 && !IsInterior(mask, x, y))
+				if (mask[x, y] == BinaryMask.Foreground && !IsInterior(mask, x, y))
 				{
 					(row ??= []).Add(new Point(x, y));
 				}
@@ -96,7 +96,7 @@ public static class ConnectedComponent
 			int start = -1;
 			for (int x = 0; x < mask.Width; x++)
 			{
-				bool on = mask[x, y] == 1;
+				bool on = mask[x, y] == BinaryMask.Foreground;
 				if (on && start < 0)
 				{
 					start = x;
@@ -207,7 +207,7 @@ public static class ConnectedComponent
 		{
 			return false;
 		}
-		return mask[x - 1, y] == 1 && mask[x + 1, y] == 1
-			&& mask[x, y - 1] == 1 && mask[x, y + 1] == 1;
+		return mask[x - 1, y] == BinaryMask.Foreground && mask[x + 1, y] == BinaryMask.Foreground
+			&& mask[x, y - 1] == BinaryMask.Foreground && mask[x, y + 1] == BinaryMask.Foreground;
 	}
 }

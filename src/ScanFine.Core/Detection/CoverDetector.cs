@@ -75,7 +75,7 @@ public static class CoverDetector
 				// background.
 				if (background.DistanceFrom(blue, green, red) > background.ForegroundThreshold)
 				{
-					mask[x, y] = 1;
+					mask[x, y] = BinaryMask.Foreground;
 				}
 			}
 		});

@@ -77,28 +77,28 @@ public static class MinimumAreaRect
 	private static RotatedRect Normalize(RotatedRect rect)
 	{
 		// The C# remainder keeps the sign, so -190 becomes -10 and 190 becomes 10.
-		double angle = rect.AngleDegrees % 180;
-		if (angle <= -90)
+		double angle = rect.AngleDegrees % Angles.DegreesPerHalfTurn;
+		if (angle <= -Angles.DegreesPerQuarterTurn)
 		{
-			angle += 180;
+			angle += Angles.DegreesPerHalfTurn;
 		}
-		else if (angle > 90)
+		else if (angle > Angles.DegreesPerQuarterTurn)
 		{
-			angle -= 180;
+			angle -= Angles.DegreesPerHalfTurn;
 		}
 
 		double width = rect.Width;
 		double height = rect.Height;
 
 		// Past forty-five degrees, measure from the other side instead.
-		if (angle > 45)
+		if (angle > Angles.MaxTiltDegrees)
 		{
-			angle -= 90;
+			angle -= Angles.DegreesPerQuarterTurn;
 			(width, height) = (height, width);
 		}
-		else if (angle < -45)
+		else if (angle < -Angles.MaxTiltDegrees)
 		{
-			angle += 90;
+			angle += Angles.DegreesPerQuarterTurn;
 			(width, height) = (height, width);
 		}
 

@@ -121,7 +121,7 @@ public static class CoverCorrector
         double ratio = (double)maxWidth / image.PixelWidth;
         // Height follows the width ratio and never drops below one: 4000×3000 at maxWidth 1000
         // gives 1000×750.
-        int height = Math.Max(1, (int)Math.Round(image.PixelHeight * ratio));
+        int height = Math.Max(MinOutputSide, (int)Math.Round(image.PixelHeight * ratio));
         var drawing = new DrawingVisual();
         using (DrawingContext context = drawing.RenderOpen())
         {

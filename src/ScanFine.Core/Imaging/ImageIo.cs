@@ -96,7 +96,7 @@ public static class ImageIo
         encoder.Frames.Add(BitmapFrame.Create(toEncode));
 
         // A bare file name has no folder; then the file goes to the current directory.
-        string folder = Path.GetDirectoryName(path);
+        string? folder = Path.GetDirectoryName(path);
         if (!string.IsNullOrEmpty(folder))
         {
             Directory.CreateDirectory(folder);
