@@ -41,7 +41,7 @@ public partial class AboutWindow : Window
 
     static readonly Assembly Self = typeof(AboutWindow).Assembly;
     public static string ProductName => Self.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? string.Empty;
-    public static string Version => string.Format(CultureInfo.CurrentCulture, "バージョン {0}", Self.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion ?? Self.GetName().Version?.ToString());
+    public static string Version => string.Format(CultureInfo.CurrentCulture, AppText.About.VersionFormat, Self.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion ?? Self.GetName().Version?.ToString());
     public static string Copyright => Self.GetCustomAttribute<AssemblyCopyrightAttribute>()?.Copyright ?? string.Empty;
     public static string SiteUrl => "https://distributor.example/";
 
@@ -63,7 +63,7 @@ public partial class AboutWindow : Window
 
     void ShowSiteFailure(Exception ex)
     {
-        SiteError.Text = string.Format(CultureInfo.CurrentCulture, "配布元を開けませんでした: {0}", ex.Message);
+        SiteError.Text = string.Format(CultureInfo.CurrentCulture, AppText.About.SiteOpenFailedFormat, ex.Message);
         SiteError.Visibility = Visibility.Visible;
     }
 }

@@ -16,9 +16,9 @@ public partial class App : Application
     {
         MessageBox.Show(
             string.Format(System.Globalization.CultureInfo.CurrentCulture,
-                "予期しない問題が起きました。\n\n{0}\n\n動作がおかしいときは ScanFine を開き直してください。",
+                AppText.UnexpectedFailureFormat,
                 e.Exception.Message),
-            "ScanFine", MessageBoxButton.OK, MessageBoxImage.Warning);
+            AppText.WindowTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
         // Marking it handled stops the process from ending; the user is told to reopen if things
         // act oddly.
         e.Handled = true;

@@ -144,7 +144,7 @@ public partial class MainWindow : Window
     {
         var dialog = new Microsoft.Win32.OpenFileDialog
         {
-            Title = "スキャン画像を開く",
+            Title = AppText.OpenDialog.Title,
             Filter = ScanFilter(),
             Multiselect = true
         };
@@ -168,8 +168,8 @@ public partial class MainWindow : Window
             string.Format(System.Globalization.CultureInfo.CurrentCulture, ExtensionPatternFormat, extension));
 
         return string.Join(FilterFieldSeparator,
-            "画像ファイル", string.Join(FilterPatternSeparator, imagePatterns),
-            "すべてのファイル", AllFilesPattern);
+            AppText.OpenDialog.ImagesEntry, string.Join(FilterPatternSeparator, imagePatterns),
+            AppText.OpenDialog.AllFilesEntry, AllFilesPattern);
     }
 
     void OnClearList(object sender, RoutedEventArgs e) => ViewModel.Clear();
@@ -189,15 +189,15 @@ public partial class MainWindow : Window
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
         {
-            ShowLaunchFailure("設定フォルダを開けませんでした: {0}", ex);
+            ShowLaunchFailure(AppText.SettingsFolderOpenFailedFormat, ex);
             return;
         }
 
-        Open(folder, "設定フォルダを開けませんでした: {0}");
+        Open(folder, AppText.SettingsFolderOpenFailedFormat);
     }
 
     void OnReadMe(object sender, RoutedEventArgs e) =>
-        Open("https://scanfine.example/software/ScanFine_ReadMe.html", "ReadMe を開けませんでした: {0}");
+        Open("https://scanfine.example/software/ScanFine_ReadMe.html", AppText.ReadMeOpenFailedFormat);
 
     void Open(string target, string failureFormat)
     {
@@ -216,7 +216,7 @@ public partial class MainWindow : Window
         MessageBox.Show(this,
             string.Format(System.Globalization.CultureInfo.CurrentCulture,
                 failureFormat, ex.Message),
-            "ScanFine",
+            AppText.WindowTitle,
             MessageBoxButton.OK,
             MessageBoxImage.Warning);
 

@@ -23,7 +23,7 @@ public partial class SettingsWindow : Window
     {
         var dialog = new Microsoft.Win32.OpenFolderDialog
         {
-            Title = "保存先"
+            Title = AppText.Settings.DestinationHeader
         };
         // The initial folder is set only when the view model offers one.
         if (_viewModel.InitialFolderForBrowsing is { } initialFolder) dialog.InitialDirectory = initialFolder;

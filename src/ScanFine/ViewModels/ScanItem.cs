@@ -64,10 +64,10 @@ internal sealed partial class ScanItem : ObservableObject
     /// </summary>
     public string StateText => State switch
     {
-        ScanState.Working => "解析中...",
-        ScanState.Saved => "保存しました",
-        ScanState.Unsaved => "未保存",
-        ScanState.Failed => "判定できず",
-        _ => "待機中",
+        ScanState.Working => AppText.State.Working,
+        ScanState.Saved => AppText.State.Saved,
+        ScanState.Unsaved => AppText.State.Unsaved,
+        ScanState.Failed => AppText.State.Failed,
+        _ => AppText.State.Waiting,
     };
 }
