@@ -206,7 +206,7 @@ public partial class MainWindow : Window
             // Shell execute lets the system pick the handler for a folder or a web address.
             Process.Start(new ProcessStartInfo(target) { UseShellExecute = true });
         }
-        catch (Exception ex) when (ex is System.ComponentModel.Win32Exception or InvalidOperationException)
+        catch (Exception ex) when (ex is Win32Exception or InvalidOperationException)
         {
             ShowLaunchFailure(failureFormat, ex);
         }

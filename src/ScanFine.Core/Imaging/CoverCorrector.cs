@@ -201,7 +201,7 @@ public static class CoverCorrector
         RotatedRect rect,
         int width,
         int height,
-        System.Windows.Media.Color backgroundColor
+        Color backgroundColor
     )
     {
         // Rotating by the negated angle brings the long axis to the horizontal;

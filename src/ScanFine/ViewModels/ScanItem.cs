@@ -9,7 +9,7 @@ internal sealed partial class ScanItem : ObservableObject
     public ScanItem(string sourcePath)
     {
         SourcePath = sourcePath;
-        FileName = System.IO.Path.GetFileName(sourcePath);
+        FileName = Path.GetFileName(sourcePath);
     }
 
     public string SourcePath { get; }
